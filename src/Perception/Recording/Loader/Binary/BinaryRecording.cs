@@ -249,13 +249,13 @@ namespace Perception.Recording.Loader.Binary
 
             double RawSeconds = Math.Floor(IRIGDateTime);
             //convert the ms
-            double RawMilliSeconds = Math.Floor((IRIGDateTime % RawSeconds) * 1000);
-            // The fraction below one millisecond, added back because AddSeconds rounds the added
-            // time.
+            double RawMilliSeconds = Math.Floor((IRIGDateTime - RawSeconds) * 1000);
+            // The fraction below one millisecond, added to the time of day because only whole
+            // seconds and milliseconds are added to TimeOrigin.
             double RemainingMicroSeconds = IRIGDateTime - RawSeconds - (RawMilliSeconds / 1000);
 
 
-            DateTime ResultTime = TimeOrigin.AddSeconds(IRIGDateTime);
+            DateTime ResultTime = TimeOrigin.AddSeconds(RawSeconds).AddMilliseconds(RawMilliSeconds);
             Year = ResultTime.Year;
             YearDay = ResultTime.DayOfYear;
             TimeOfDay = ResultTime.TimeOfDay.TotalSeconds + RemainingMicroSeconds;
@@ -272,10 +272,10 @@ namespace Perception.Recording.Loader.Binary
 
             double RawSeconds = Math.Floor(NTPDateTime);
             //convert the ms
-            double RawMilliSeconds = Math.Floor((NTPDateTime % RawSeconds) * 1000);
+            double RawMilliSeconds = Math.Floor((NTPDateTime - RawSeconds) * 1000);
             double RemainingMicroSeconds = NTPDateTime - RawSeconds - (RawMilliSeconds / 1000);
 
-            DateTime ResultTime = TimeOrigin.AddSeconds(NTPDateTime);
+            DateTime ResultTime = TimeOrigin.AddSeconds(RawSeconds).AddMilliseconds(RawMilliSeconds);
             Year = ResultTime.Year;
             YearDay = ResultTime.DayOfYear;
             TimeOfDay = ResultTime.TimeOfDay.TotalSeconds + RemainingMicroSeconds;
