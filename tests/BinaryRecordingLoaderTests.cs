@@ -14,7 +14,7 @@ namespace Perception.Recording.Loader.Binary.Tests
 
         private BinaryRecording Load(String name, params Channel[] channels)
         {
-            return (BinaryRecording)m_Loader.LoadRecording(BinFile.Write(name, "Comment", channels));
+            return (BinaryRecording)m_Loader.LoadRecording(BinFile.Write(name, "File comment", channels));
         }
 
         private static cPerceptionHeader Header(BinaryRecording recording, int channel)
@@ -38,10 +38,9 @@ namespace Perception.Recording.Loader.Binary.Tests
         [Fact]
         public void LoadRecording_GroupsDataChannelsByX0AndXStep()
         {
-            String file = BinFile.Write("load.bin", "File comment",
+            BinaryRecording recording = Load("load.bin",
                 new Channel("Time", 0, 0.001, IsTime: true), new Channel("A", 0, 0.001),
                 new Channel("B", 2, 0.01), new Channel("C", 0, 0.001));
-            BinaryRecording recording = (BinaryRecording)m_Loader.LoadRecording(file);
 
             Assert.Equal("load", recording.Title);
             Assert.Equal("File comment", recording.Comment);
