@@ -68,10 +68,12 @@ namespace Perception.Recording.Loader.Binary.Tests
         public void LoadRecording_AlignsTimeStampedChannelsToTheFirst()
         {
             BinaryRecording ntp = Load("ntp.bin", new Channel("N1", 1500000010.0, TimeType: NTP),
-                new Channel("N2", 1500000010.5, TimeType: NTP), new Channel("Plain", 3, Date: 43000.5));
+                new Channel("N2", 1500000010.5, TimeType: NTP), new Channel("Plain", 3, Date: 43000.5),
+                new Channel("N3", 1500086411.0, TimeType: NTP));
             Assert.Equal((0.0, 2017, 195, 9610.0), (Header(ntp, 0).dX0, Header(ntp, 0).Year, Header(ntp, 0).YearDay, Header(ntp, 0).TimeOfDay));
-            Assert.Equal((-0.5, 2017, 195, 9610.0), (Header(ntp, 1).dX0, Header(ntp, 1).Year, Header(ntp, 1).YearDay, Header(ntp, 1).TimeOfDay));
+            Assert.Equal((0.5, 2017, 195, 9610.0), (Header(ntp, 1).dX0, Header(ntp, 1).Year, Header(ntp, 1).YearDay, Header(ntp, 1).TimeOfDay));
             Assert.Equal((3.0, 2017, 265, 43200.0), (Header(ntp, 2).dX0, Header(ntp, 2).Year, Header(ntp, 2).YearDay, Header(ntp, 2).TimeOfDay));
+            Assert.Equal(86401.0, Header(ntp, 3).dX0);
 
             BinaryRecording irig = Load("irig.bin", new Channel("A"), new Channel("I", 86400.25, TimeType: IRIG, Date: 43831));
             Assert.Equal((0.0, 2020, 2, 0.25), (Header(irig, 1).dX0, Header(irig, 1).Year, Header(irig, 1).YearDay, Header(irig, 1).TimeOfDay));
@@ -85,8 +87,8 @@ namespace Perception.Recording.Loader.Binary.Tests
             BinaryRecording irig = Load("irigfraction.bin", new Channel("I1", 86400.2505, TimeType: IRIG),
                 new Channel("I2", 86400.2502, TimeType: IRIG), new Channel("I3", 0.5, TimeType: IRIG));
             Assert.Equal(0.2505, Header(irig, 0).TimeOfDay, 9);
-            Assert.Equal(0.0003, Header(irig, 1).dX0, 9);
-            Assert.Equal(-0.2495, Header(irig, 2).dX0, 9);
+            Assert.Equal(-0.0003, Header(irig, 1).dX0, 9);
+            Assert.Equal(-86399.7505, Header(irig, 2).dX0, 9);
         }
     }
 }

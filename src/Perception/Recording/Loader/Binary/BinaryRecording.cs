@@ -127,8 +127,8 @@ namespace Perception.Recording.Loader.Binary
 
         /// <summary>
         /// The first NTP or IRIG channel sets the reference start date; later time-stamped channels
-        /// get dX0 as reference minus own time of day, so a channel stamped at 10.5 s against a
-        /// 10.0 s reference gets -0.5. Always returns true.
+        /// get dX0 as their own start less the reference start, days and years included, so a
+        /// channel stamped at 10.5 s against a 10.0 s reference gets 0.5. Always returns true.
         /// </summary>
         private bool SetTimesChannelInfos()
         {
@@ -163,7 +163,7 @@ namespace Perception.Recording.Loader.Binary
                                     dx0_n = 0;
                                 }
                                 else
-                                    dx0_n = d_CDatTime_1 - d_CDatTime;
+                                    dx0_n = (new DateTime(i_Year, 1, 1).AddDays(i_YearDay - i_YearDay_1) - new DateTime(i_Year_1, 1, 1)).TotalSeconds + d_CDatTime - d_CDatTime_1;
                             }
                             else
                             {
@@ -199,7 +199,7 @@ namespace Perception.Recording.Loader.Binary
                                     dx0_n = 0;
                                 }
                                 else
-                                    dx0_n = d_CDatTime_1 - d_CDatTime;
+                                    dx0_n = (new DateTime(i_Year, 1, 1).AddDays(i_YearDay - i_YearDay_1) - new DateTime(i_Year_1, 1, 1)).TotalSeconds + d_CDatTime - d_CDatTime_1;
                             }
                             else
                             {

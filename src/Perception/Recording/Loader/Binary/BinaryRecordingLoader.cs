@@ -43,7 +43,7 @@ namespace Perception.Recording.Loader.Binary
             if (String.IsNullOrEmpty(extension) == true)
                 return 0;
 
-            if (String.Equals(extension, ".Bin", StringComparison.CurrentCultureIgnoreCase) && IsBinaryCatmanFile(Name))
+            if (String.Equals(extension, ".Bin", StringComparison.OrdinalIgnoreCase) && IsBinaryCatmanFile(Name))
                     return 50;
 
             return 0;
