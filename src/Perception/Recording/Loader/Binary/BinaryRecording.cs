@@ -241,11 +241,7 @@ namespace Perception.Recording.Loader.Binary
         {
             //IRIGDateTime is Year based. 0 =0:00:00 1 Jan YYYY. 
             //so set day to Jan 1 00:00:00 of that year.
-            DateTime TimeOrigin;
-
-            DateTime dt_DateTimeOfMeasurement = DateTimeOfMeasurement;
-
-            TimeOrigin = new DateTime(dt_DateTimeOfMeasurement.Year, 1, 1, 0, 0, 0, 0);
+            DateTime TimeOrigin = new DateTime(DateTimeOfMeasurement.Year, 1, 1, 0, 0, 0, 0);
 
             double RawSeconds = Math.Floor(IRIGDateTime);
             //convert the ms
