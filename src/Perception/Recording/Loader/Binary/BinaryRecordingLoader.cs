@@ -13,13 +13,13 @@ namespace Perception.Recording.Loader.Binary
         /// <summary>
         /// Any exception from the reader while probing counts as not a binary file.
         /// </summary>
-        private bool IsBinaryCatmanFile(String mBinaryFileName)
+        private bool IsBinaryCatmanFile(String strBinaryFileName)
         {
-            SELDAVIK_CatmanBinaryFileReader.cCatmanBinaryFileReader IsBinFile = new SELDAVIK_CatmanBinaryFileReader.cCatmanBinaryFileReader();
+            SELDAVIK_CatmanBinaryFileReader.cCatmanBinaryFileReader BinFileReader = new SELDAVIK_CatmanBinaryFileReader.cCatmanBinaryFileReader();
 
             try
             {
-                return IsBinFile.IsCatmanBinaryFile(mBinaryFileName);
+                return BinFileReader.IsCatmanBinaryFile(strBinaryFileName);
             }
             catch
             {
@@ -27,7 +27,7 @@ namespace Perception.Recording.Loader.Binary
             }
             finally
             {
-                IsBinFile = null;
+                BinFileReader = null;
             }
         }
 
