@@ -263,7 +263,7 @@ namespace Perception.Recording.Loader.Binary
         /// </summary>
         private bool NTPConvert(double NTPDateTime, out int Year, out int YearDay, out double TimeOfDay)
         {
-            //  1970 is not a leap time.
+            // 1970 is not a leap year.
             DateTime TimeOrigin = new DateTime(1970, 1, 1);
 
             double RawSeconds = Math.Floor(NTPDateTime);
